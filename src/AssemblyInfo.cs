@@ -7,9 +7,13 @@ using System.Runtime.CompilerServices;
 
 #region Assembly Attributes
 
-[assembly: AssemblyTitle( "PACNET", Description = "Programming in .NET on DA & IIoT Products",
-	Company = "LANNOTRA Co. Ltd.", Product = "PACNET", Copyright = "Copyright © 2023",
-	Trademark = "LANNOTRA", Culture = "" )]
+[assembly: AssemblyTitle( "PACNET" )]
+[assembly: AssemblyDescription( "Programming in .NET on DA & IIoT Products" )]
+[assembly: AssemblyCompany( "LANNOTRA Co. Ltd." )]
+[assembly: AssemblyProduct( "PACNET" )]
+[assembly: AssemblyCopyright( "Copyright © 2023" )]
+[assembly: AssemblyTrademark( "LANNOTRA" )]
+[assembly: AssemblyCulture( "" )]
 
 [assembly: AssemblyVersion( "2.1.0.4" )]
 [assembly: AssemblyFileVersion( "2.1.0.0" )]

@@ -13,7 +13,7 @@ namespace PACNET
         {
             byte[] tmp = new byte[1024];
             _pac_GetErrorMessage(dwMessageID, tmp);
-            return MISC.WideString(tmp);
+            return StrConvert.WideString(tmp);
         }
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetLastError")]
         public static extern uint GetLastError();

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace PACNET
 {
@@ -22,15 +23,15 @@ namespace PACNET
         public static extern uint RegGetDWORD(String KeyName);
         [DllImport("PACSDK.dll", EntryPoint = "pac_RegGetKeyByIndex")]
         [return: MarshalAs(UnmanagedType.I1)]
-        public static extern bool RegGetKeyByIndex(String KeyName, uint dwIndex, String lpName);
+        public static extern bool RegGetKeyByIndex(String KeyName, uint dwIndex, StringBuilder lpName);
         [DllImport("PACSDK.dll", EntryPoint = "pac_RegGetKeyInfo")]
         public static extern uint RegGetKeyInfo(String KeyName);
         [DllImport("PACSDK.dll", EntryPoint = "pac_RegGetString")]
         [return: MarshalAs(UnmanagedType.I1)]
-        public static extern bool RegGetString(String KeyName, String lpData, uint dwLength);
+        public static extern bool RegGetString(String KeyName, StringBuilder lpData, uint dwLength);
         [DllImport("PACSDK.dll", EntryPoint = "pac_RegGetValueByIndex")]
         [return: MarshalAs(UnmanagedType.I1)]
-        public static extern bool RegGetValueByIndex(String KeyName, uint dwIndex, String lpName);
+        public static extern bool RegGetValueByIndex(String KeyName, uint dwIndex, StringBuilder lpName);
         [DllImport("PACSDK.dll", EntryPoint = "pac_RegKeyExist")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool RegKeyExist(String KeyName);

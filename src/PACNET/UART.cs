@@ -63,7 +63,7 @@ namespace PACNET
         #endregion 2.1.0.0
         public static IntPtr Open(string ConnectionString)
         {
-            return _uart_Open(MISC.AnsiString(ConnectionString));
+            return _uart_Open(StrConvert.AnsiString(ConnectionString));
         }
     }
 } // namespace
