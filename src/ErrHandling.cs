@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Runtime.InteropServices;
 
 namespace PACNET
@@ -6,7 +7,7 @@ namespace PACNET
     public class ErrHandling
     {
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetErrorMessage")]
-        public static extern void GetErrorMessage(uint dwMessageID, String lpBuffer);
+        public static extern void GetErrorMessage(uint dwMessageID, StringBuilder lpBuffer);
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetErrorMessage")]
         private static extern void _pac_GetErrorMessage(uint dwMessageID, [In, Out] byte[] lpBuffer);
         public static string GetErrorMessage(uint dwMessageID)

@@ -66,6 +66,9 @@ namespace PACNET.Tests
             Assert.Equal(ErrCode.PAC_ERR_WDT_UNEXIST, LastError());
             Assert.Contains("PAC_ERR_WDT_UNEXIST", ErrHandling.GetErrorMessage(ErrHandling.GetLastError()));
             Assert.Contains("unknown", ErrHandling.GetErrorMessage(0x7777));
+            var text = new System.Text.StringBuilder(64);
+            ErrHandling.GetErrorMessage((uint)ErrCode.PAC_ERR_WDT_UNEXIST, text);
+            Assert.Equal("PAC_ERR_WDT_UNEXIST", text.ToString());
             ErrHandling.ClearLastError();
             Assert.Equal(ErrCode.PAC_ERR_SUCCESS, LastError());
         }
