@@ -64,8 +64,7 @@ namespace PACNET
         {
             byte[] tmp = new byte[Sys.PAC_32BIT];
             Sys.GetBackplaneID(tmp);
-            string BPID = StrConvert.WideString(tmp);
-            return BPID;
+            return StrConvert.WideString(tmp);
         }
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetBatteryLevel")]
         public static extern int GetBatteryLevel(int nBattery);
@@ -77,8 +76,7 @@ namespace PACNET
         {
             byte[] tmp = new byte[Sys.PAC_PARALLEL];
             Sys.GetCPUVersion(tmp);
-            string result = StrConvert.WideString(tmp);
-            return result;
+            return StrConvert.WideString(tmp);
         }
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetEbootVersion")]
         public static extern void GetEbootVersion(byte[] eboot_version);
@@ -98,8 +96,7 @@ namespace PACNET
                 {
                     str = result.Substring(6, 2);
                 }
-                string str2 = result.Substring(1, 1) + "." + result.Substring(3, 1) + "." + result.Substring(5, 1) + "." + str;
-                return str2;
+                return result.Substring(1, 1) + "." + result.Substring(3, 1) + "." + result.Substring(5, 1) + "." + str;
             }
             return "";
         }
@@ -112,8 +109,7 @@ namespace PACNET
             string result = StrConvert.WideString(tmp);
             if (Environment.OSVersion.Version.Major == 5)
             {
-                string result1 = result.Substring(0, 2) + "-" + result.Substring(2, 2) + "-" + result.Substring(4, 2) + "-" + result.Substring(6, 2) + "-" + result.Substring(8, 2) + "-" + result.Substring(10, 2);
-                return result1;
+                return result.Substring(0, 2) + "-" + result.Substring(2, 2) + "-" + result.Substring(4, 2) + "-" + result.Substring(6, 2) + "-" + result.Substring(8, 2) + "-" + result.Substring(10, 2);
             }
             else
             {
@@ -134,8 +130,7 @@ namespace PACNET
         {
             byte[] tmp = new byte[Sys.PAC_PARALLEL];
             Sys.GetModuleName(slot, tmp);
-            string result = StrConvert.WideString(tmp);
-            return result;
+            return StrConvert.WideString(tmp);
         }
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetModuleType")]
         public static extern int GetModuleType(int slot);
@@ -148,8 +143,7 @@ namespace PACNET
             string result = StrConvert.WideString(tmp);
             if (Environment.OSVersion.Version.Major == 5)
             {
-                string result1 = result.Substring(1, 1) + "." + result.Substring(3, 1) + "." + result.Substring(5, 1) + "." + result.Substring(7, 1);
-                return result1;
+                return result.Substring(1, 1) + "." + result.Substring(3, 1) + "." + result.Substring(5, 1) + "." + result.Substring(7, 1);
             }
             else
             {
@@ -165,8 +159,7 @@ namespace PACNET
             byte[] tmp = new byte[Sys.PAC_32BIT];
             Sys.GetSerialNumber(tmp);
             string str = StrConvert.WideString(tmp);
-            string result = string.Format( "{0}-{1}-{2}-{3}-{4}-{5}-{6}-{7}", str.Substring(0, 2), str.Substring(2, 2), str.Substring(4, 2), str.Substring(6, 2), str.Substring(8, 2), str.Substring(10, 2), str.Substring(12, 2), str.Substring(14, 2));
-            return result;
+            return string.Format( "{0}-{1}-{2}-{3}-{4}-{5}-{6}-{7}", str.Substring(0, 2), str.Substring(2, 2), str.Substring(4, 2), str.Substring(6, 2), str.Substring(8, 2), str.Substring(10, 2), str.Substring(12, 2), str.Substring(14, 2));
         }
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetSDKVersion")]
         public static extern int GetSDKVersion(byte[] sdk_version);
@@ -178,8 +171,7 @@ namespace PACNET
         {
             byte[] tmp = new byte[Sys.PAC_32BIT];
             Sys.GetSDKVersion(tmp);
-            string result = StrConvert.WideString(tmp);
-            return result;
+            return StrConvert.WideString(tmp);
         }
         [DllImport("PACSDK.dll", EntryPoint = "pac_GetSlotCount")]
         public static extern int GetSlotCount();
