@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace PACNET
 {
     public enum ErrCode : int
